@@ -172,6 +172,8 @@ namespace KGnKloadBD.Tests
             Reiniciar();
             Assert.Throws<COMException>(() => kgnkload.AS_Execute("datos", "x", ref parametros, ref propietario));
             kgnkload.Set_Appserver("localhost", puerto.ToString());
+            // Under Mono a channel that never called sees a closed host as a reset socket, not as
+            // the timeout that a lost session gives, so one call comes first.
             kgnkload.BuscarFechaServidor();
             host.Close();
             object salida;
