@@ -42,15 +42,6 @@ namespace AppServer
                 throw new FaultException("No hay sesión iniciada");
         }
 
-        object Paquete(string ProviderName)
-        {
-            Sesion();
-            lock (paquetes)
-                if (paquetes.ContainsKey(ProviderName))
-                    return paquetes[ProviderName];
-            throw new FaultException("Proveedor desconocido: " + ProviderName);
-        }
-
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             pDataOUT = null;
@@ -123,8 +114,12 @@ namespace AppServer
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
-            byte[] paquete = (byte[])Paquete(ProviderName);
-            RecsOut = paquete.Length;
+            Sesion();
+            object paquete;
+            lock (paquetes)
+                if (!paquetes.TryGetValue(ProviderName, out paquete))
+                    throw new FaultException("Proveedor desconocido: " + ProviderName);
+            RecsOut = ((byte[])paquete).Length;
             return paquete;
         }
 

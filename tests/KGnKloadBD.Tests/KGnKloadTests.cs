@@ -34,11 +34,11 @@ namespace KGnKloadBD.Tests
             host.Abort();
         }
 
-        object[] Login(string contrasena = "clave")
+        object[] Login()
         {
             object salida;
             string error;
-            Assert.Equal(0, kgnkload.ProgramLogin(new object[] { "ana", contrasena }, out salida, out error));
+            Assert.Equal(0, kgnkload.ProgramLogin(new object[] { "ana", "clave" }, out salida, out error));
             return (object[])salida;
         }
 
