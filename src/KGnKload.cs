@@ -52,20 +52,23 @@ namespace KGnKloadBD
 
         /// <summary>
         /// Stores the values before the channel is created so a later reconnect reuses them.
-        /// Calling this again replaces the channel without closing the old one.
+        /// Calling this again aborts the old channel before it is replaced.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KGnKloadBD.ServiceReference.IKGnKloadWCF>(valueA, valueB).Channel;
         }
 
         #region Midas.IAppServer Implementation
 
         /// <summary>
-        /// On a CommunicationException or timeout, this reconnects, logs in again and sends the
-        /// update a second time. A second failure is not caught and reaches the caller as it is. A
+        /// On a CommunicationException, this reconnects, logs in again and sends the update a
+        /// second time. A timeout reconnects but raises the error, as the server may have applied
+        /// the update. A second failure is not caught and reaches the caller as it is. A
         /// null result goes back as DBNull so the COM caller gets a variant value.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -92,14 +95,10 @@ namespace KGnKloadBD
                 else
                     return virTemp;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException Excepcion)
             {
                 InicializaServer();
-                virTemp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); 
-                if (virTemp == null)
-                    return DBNull.Value;
-                else
-                    return virTemp;
+                throw new COMException(Excepcion.GetType().FullName + Message);
             }
             catch (Exception excepcion)
             {
@@ -511,9 +510,10 @@ namespace KGnKloadBD
         }
 
         /// <summary>
-        /// Like the update methods, this reconnects once on a lost connection or timeout and runs
-        /// the statement again. The input is cast again only because the arrays are locals, and an
-        /// error on the retry is not wrapped.
+        /// Like the update methods, this reconnects once on a lost connection and runs the
+        /// statement again; a timeout reconnects and raises the error without running it again.
+        /// The input is cast again only because the arrays are locals, and an error on the retry
+        /// is not wrapped.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -539,13 +539,10 @@ namespace KGnKloadBD
                 pDataOUT = aParOut;
                 return w;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException Excepcion)
             {
                 InicializaServer();
-                aParIn = (object[])pDataIN;
-                int w = com.EjecutarSQL(aParIn, out aParOut, out pStError);
-                pDataOUT = aParOut;
-                return w;
+                throw new COMException(Excepcion.GetType().FullName + "  " + Message);
             }
             catch (Exception excepcion)
             {

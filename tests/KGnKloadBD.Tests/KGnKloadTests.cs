@@ -134,8 +134,13 @@ namespace KGnKloadBD.Tests
             string error;
             kgnkload.AS_ApplyUpdates("reconexion", new byte[] { 9 }, 0, out cuenta, ref propietario);
             Reiniciar();
+            // Mono reports the lost session as a timeout: the server may have run the statement or
+            // applied the delta, so they reconnect and are not sent again.
+            Assert.Throws<COMException>(() => kgnkload.EjecutarSQL(new object[] { "select 2" }, out salida, out error));
             Assert.Equal(0, kgnkload.EjecutarSQL(new object[] { "select 2" }, out salida, out error));
             Assert.Equal(new object[] { "select 2", "ana" }, (object[])salida);
+            Reiniciar();
+            Assert.Throws<COMException>(() => kgnkload.AS_ApplyUpdates("reconexion", new byte[] { 8 }, 0, out cuenta, ref propietario));
             Reiniciar();
             Assert.Equal(new byte[] { 9 }, kgnkload.AS_GetRecords("reconexion", -1, out cuenta, 0, "", ref parametros, ref propietario));
         }
