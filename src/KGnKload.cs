@@ -1,10 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Net.NetworkInformation;
 using System.ServiceModel;
 using KactusDiscovery;
-
-using System.Security.Cryptography;
 
 namespace KGnKloadBD
 {
