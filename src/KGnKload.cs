@@ -70,14 +70,14 @@ namespace KGnKloadBD
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object virTemp;
+            object resultado;
             try
             {
-                virTemp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (virTemp == null)
+                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (resultado == null)
                     return DBNull.Value;
                 else
-                    return virTemp;
+                    return resultado;
             }
             catch (System.ServiceModel.FaultException excepcion)
             {
@@ -86,11 +86,11 @@ namespace KGnKloadBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                virTemp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); 
-                if (virTemp == null)
+                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); 
+                if (resultado == null)
                     return DBNull.Value;
                 else
-                    return virTemp;
+                    return resultado;
             }
             catch (System.TimeoutException Excepcion)
             {
@@ -312,10 +312,10 @@ namespace KGnKloadBD
                 g_data_in = p_data_in;
                 object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
-                int y = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int resultado = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
 
                 p_data_out = pDataOUT;
-                return y;
+                return resultado;
             }
             catch (System.ServiceModel.FaultException excepcion)
             {
@@ -357,9 +357,9 @@ namespace KGnKloadBD
             try
             {
                 object[] pDataDLL2;
-                int z = com.Generic(pDataDLL, out pDataDLL2);
+                int resultado = com.Generic(pDataDLL, out pDataDLL2);
                 pDataOUT = pDataDLL2;
-                return z;
+                return resultado;
             }
             catch (System.ServiceModel.FaultException excepcion)
             {
@@ -460,8 +460,7 @@ namespace KGnKloadBD
             try
             {
                 object[] aParIn = (object[])pDataIN;
-                int y = com.GenerarRMT(aParIn);
-                return y;
+                return com.GenerarRMT(aParIn);
             }
             catch (System.ServiceModel.FaultException excepcion)
             {
@@ -516,13 +515,13 @@ namespace KGnKloadBD
         {
             object[] aParIn;
             object[] aParOut;
-            int z;
+            int resultado;
             try
             {
                 aParIn = (object[])pDataIN;
-                z = com.EjecutarSQL(aParIn, out aParOut, out pStError);
+                resultado = com.EjecutarSQL(aParIn, out aParOut, out pStError);
                 pDataOUT = aParOut;
-                return z;
+                return resultado;
             }
             catch (System.ServiceModel.FaultException excepcion)
             {
@@ -532,9 +531,9 @@ namespace KGnKloadBD
             {
                 InicializaServer();
                 aParIn= (object[])pDataIN;
-                int w = com.EjecutarSQL(aParIn, out aParOut, out pStError);
+                resultado = com.EjecutarSQL(aParIn, out aParOut, out pStError);
                 pDataOUT = aParOut;
-                return w;
+                return resultado;
             }
             catch (System.TimeoutException Excepcion)
             {
